@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class eventWindowRender : MonoBehaviour
+{
+    string header;
+    string HeaderText;
+    void Start()
+    {
+        HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>().text;
+    }
+
+    public void updateText(string eventType, int amount)
+    {
+        if(eventType == "GiveDrinks")
+        {
+            header = "Give " + amount + " drinks to a player.";
+        }
+        HeaderText = header;
+    }
+}

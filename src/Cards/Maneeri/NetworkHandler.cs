@@ -1,0 +1,6 @@
+using Mirror;
+
+public class NetworkHandler : NetworkBehaviour
+{
+    
+}
