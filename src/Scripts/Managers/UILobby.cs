@@ -38,6 +38,8 @@ public class UILobby : NetworkBehaviour
         {
             return;
         }
+        if (int.TryParse(LadyCountField.text, out int ladies))
+            numberOfLadies = ladies;
        RpcStartGame();
         gameInProgress = true;
     }
@@ -65,6 +67,19 @@ public class UILobby : NetworkBehaviour
     }
     private EventHandler eventHandler;
     private ViewManager viewManager;
+
+    // - show the players on the lobby cards -
+    private void Update()
+    {
+        for (int i = 0; i < lobbyPlayerCards.Length; i++)
+        {
+            if (i < playerList.Count)
+                lobbyPlayerCards[i].UpdatePlayerCard(playerList[i]);
+            else
+                lobbyPlayerCards[i].DisablePlayerCard();
+        }
+        startGameButton.interactable = isServer && IsEveryoneReady();
+    }
 
     #region toggle server-client syncing
     

@@ -1,0 +1,8 @@
+public struct Interaction
+{
+    public uint enemyId;
+    public int votesReceived;
+    public int votesGiven;
+    public int drinksReceived;
+    public int drinksGiven;
+}
