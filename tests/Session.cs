@@ -18,4 +18,20 @@ public abstract class Session
     protected static string Run(params string[] lines) => string.Concat(lines.Select(Program.Run));
 
     protected static T Find<T>() => Object.FindObjectOfType<T>();
+
+    // Alice hosts and the others join from their machines.
+    protected static void Lobby(params string[] others)
+    {
+        Run("type NameInput Alice", "click Host");
+        foreach (string name in others) Run("join " + name);
+    }
+
+    // Everyone ready, the host starts, the table is set and the deck dealt.
+    protected static void Table(params string[] others)
+    {
+        Lobby(others);
+        Run("click Ready");
+        foreach (string name in others) Run("as " + name + " SetReady");
+        Run("click Start", "wait 3", "click Deal");
+    }
 }

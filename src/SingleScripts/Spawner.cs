@@ -13,6 +13,11 @@ public class Spawner : NetworkBehaviour
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
+    void OnDisable()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     [Server]
     public void SpawnScriptObjects()
     {
