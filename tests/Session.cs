@@ -34,4 +34,17 @@ public abstract class Session
         foreach (string name in others) Run("as " + name + " SetReady");
         Run("click Start", "wait 3", "click Deal");
     }
+
+    // Alice, Bob and Carol at the table with Alice in turn.
+    protected static void Table3()
+    {
+        Table("Bob", "Carol");
+        Find<TheLadyScript>().playerTurn = 0;
+        Run("wait 1");
+    }
+
+    // Draws the card and lets its announcement pass.
+    protected static string Draw(string card) => Run("click " + card, "wait 5", "show");
+
+    protected static PlayerStats Stats(string name) => Find<Statistics>().GetPlayerStatistics().First(s => s.playerName == name);
 }

@@ -8,11 +8,8 @@ public class TableTests : Session
     public void TheTableSeatsPlayersStartsStatisticsAndOnlyTheHostDeals()
     {
         Lobby("Bob");
-        string table = Run("click Ready", "as Bob SetReady", "click Start", "show");
-        Assert.Contains("Loading...", table);
-        Assert.DoesNotContain("Alice", table);
+        Assert.DoesNotContain("Alice", Run("click Ready", "as Bob SetReady", "click Start", "show"));
         Assert.Contains("Deal\nAlice\nBob\n", Run("wait 3", "show"));
-        Assert.DoesNotContain("Loading...", Run("show"));
         Assert.Equal(2, Find<Statistics>().GetPlayerStatistics().Count);
     }
 

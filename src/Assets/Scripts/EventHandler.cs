@@ -1238,7 +1238,7 @@ public class EventHandler : NetworkBehaviour
         {
             if (eventPlayerData[i].playerId == firstLady)
             {
-                losingPlayers.Add(eventPlayerData[i]);
+                losingPlayers.Insert(0, eventPlayerData[i]);
             }
             else if (eventPlayerData[i].playerId == secondLady)
             {
