@@ -113,8 +113,24 @@ public static class Program
 
     static string Show()
     {
-        return string.Concat(UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != "")
+        string texts = string.Concat(UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != "")
             .Select(t => t.text.Replace("\r\n", " / ").Replace("\n", " / ") + Tint(t) + "\n"));
+        return texts + InView();
+    }
+
+    // The top card of each place that the enabled camera shows, nearest first.
+    static string InView()
+    {
+        UnityEngine.Camera camera = UnityEngine.Camera.allCameras.FirstOrDefault();
+        if (!camera) return "";
+        Vector3 eye = camera.transform.position;
+        IEnumerable<string> cards = UnityEngine.Object.FindObjectsOfType<Selectable>()
+            .Where(c => Math.Abs(c.transform.position.x - eye.x) < 12 && Math.Abs(c.transform.position.y - eye.y) < 8)
+            .GroupBy(c => (Math.Round(c.transform.position.x, 1), Math.Round(c.transform.position.y, 1)))
+            .Select(g => g.OrderBy(c => c.transform.position.z).First())
+            .OrderByDescending(c => c.transform.position.y).ThenBy(c => c.transform.position.x)
+            .Select(c => c.name + (c.faceUp ? "" : " (face down)"));
+        return cards.Any() ? "In view: " + string.Join(", ", cards) + "\n" : "";
     }
 
     // A coloured background, as the lobby cards have, is said beside the text.

@@ -1276,6 +1276,7 @@ public class EventHandler : NetworkBehaviour
     {
         RpcCancelCountdown();
         timerActive = false;
+        currentTime = 0;
     }
 
     [ClientRpc]

@@ -219,9 +219,9 @@ public class ViewManager : MonoBehaviour
         {
             eventHandler = FindObjectOfType<EventHandler>();
         }
+        textInputWindow.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
         eventHandler.ChooseCategory(CategoryToSend);
         InputField.GetComponent<InputHelper>().clearInput();
-        textInputWindow.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
     }
 
     public void SubmitAnswer()
@@ -233,9 +233,9 @@ public class ViewManager : MonoBehaviour
         {
             eventHandler = FindObjectOfType<EventHandler>();
         }
+        textInputWindow.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
         eventHandler.SubmitAnswer(AnswerToSend);
         InputField.GetComponent<InputHelper>().clearInput();
-        textInputWindow.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
         ResetTimer();
     }
 
