@@ -1155,7 +1155,7 @@ public class EventHandler : NetworkBehaviour
         }
         if (lastPerson)
         {
-            if (agreements >= eventPlayerData.Count / 2)
+            if (agreements >= eventPlayerData.Count / 2f)
             {
                 losingPlayers.Add(lastAnswerGiver);
 

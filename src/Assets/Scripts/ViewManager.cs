@@ -234,9 +234,9 @@ public class ViewManager : MonoBehaviour
             eventHandler = FindObjectOfType<EventHandler>();
         }
         textInputWindow.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
+        ResetTimer();
         eventHandler.SubmitAnswer(AnswerToSend);
         InputField.GetComponent<InputHelper>().clearInput();
-        ResetTimer();
     }
 
     public void SubmitKingRule()
