@@ -146,4 +146,51 @@ public class MinigameTests : Session
         Assert.All(new[] { race.Checkpoint1, race.Checkpoint2, race.Checkpoint3, race.Checkpoint4, race.Checkpoint5 }, c => Assert.False(c.GetComponent<Selectable>().faceUp));
         Assert.Equal(52, GameObject.FindGameObjectsWithTag("RaceCard").Length);
     }
+
+    static readonly int[][] levels = { new[] { 11, 12, 13, 14, 15 }, new[] { 7, 8, 9, 10 }, new[] { 4, 5, 6 }, new[] { 2, 3 }, new[] { 1 } };
+
+    static Selectable PyramidCard(int level) => Object.FindObjectsOfType<PyramidCardLogic>()
+        .Where(c => levels[level - 1].Contains(c.getPosition()) && !c.GetComponent<Selectable>().faceUp).Select(c => c.GetComponent<Selectable>()).First();
+
+    static string Guess(Selectable card, bool right)
+    {
+        bool red = card.suit == "H" || card.suit == "D";
+        return Run("click " + card.name, "click " + (red == right ? "Red" : "Black"), "wait 1", "show");
+    }
+
+    [Fact]
+    public void ThePyramidIsClimbedLevelByLevel()
+    {
+        Table3();
+        Assert.Contains("Drinks: 0", Draw("H10"));
+        Assert.True(Find<TheLadyScript>().pyramidCamera.enabled);
+        Assert.Equal(15, Object.FindObjectsOfType<PyramidCardLogic>().Count(c => c.getPosition() > 0));
+        Assert.DoesNotContain("Red", Run("click " + PyramidCard(2).name, "show"));
+        Assert.DoesNotContain("Red", Run("as Bob CmdSelectCard " + PyramidCard(1).name + " " + PyramidCard(1).GetComponent<PyramidCardLogic>().getPosition(), "show"));
+        Selectable first = PyramidCard(1);
+        Assert.Contains("Red\nBlack", Run("click " + first.name, "show"));
+        Assert.True(((Behaviour)first.GetComponent("Halo")).enabled);
+        Run("click " + (first.suit == "H" || first.suit == "D" ? "Red" : "Black"));
+        Assert.True(first.faceUp);
+
+        Selectable wrong = PyramidCard(2);
+        int position = wrong.GetComponent<PyramidCardLogic>().getPosition();
+        Assert.Contains("Drinks: 2", Guess(wrong, false));
+        Assert.Equal(0, wrong.GetComponent<PyramidCardLogic>().getPosition());
+        Assert.Single(Object.FindObjectsOfType<PyramidCardLogic>(), c => c.getPosition() == position && !c.GetComponent<Selectable>().faceUp);
+        Assert.DoesNotContain("Red", Run("click " + PyramidCard(2).name, "show"));
+        for (int level = 1; level <= 4; level++)
+        {
+            Guess(PyramidCard(level), true);
+        }
+        Assert.Contains("Good job! You earned 2 drinks!", Guess(PyramidCard(5), true));
+        Assert.Contains("Alice played the Pyramid for 2", Run("click Event log", "show", "click Close event log"));
+        Assert.True(Find<TheLadyScript>().mainCamera.enabled);
+
+        Find<TheLadyScript>().playerTurn = 0;
+        Assert.Contains("Drinks: 0", Draw("D10"));
+        Assert.Equal(52, GameObject.FindGameObjectsWithTag("PyramidCard").Length);
+        Assert.Equal(15, Object.FindObjectsOfType<PyramidCardLogic>().Count(c => c.getPosition() > 0 && !c.GetComponent<Selectable>().faceUp));
+        Assert.Contains("Red", Run("click " + PyramidCard(1).name, "show"));
+    }
 }
