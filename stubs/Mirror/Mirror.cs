@@ -31,14 +31,12 @@ namespace Mirror
         public NetworkConnection connectionToClient { get; internal set; }
         internal bool sceneObject;
         public bool isServer => NetworkServer.active && NetworkServer.localClientActive && netId != 0;
-        public bool isLocalPlayer => NetworkClient.connection != null && NetworkClient.connection.identity == this;
     }
 
     public class NetworkBehaviour : MonoBehaviour
     {
         public NetworkIdentity netIdentity => GetComponent<NetworkIdentity>();
         public bool isServer => netIdentity.isServer;
-        public bool isLocalPlayer => netIdentity.isLocalPlayer;
         public uint netId => netIdentity.netId;
         public NetworkConnection connectionToClient => netIdentity.connectionToClient;
         public virtual void OnStartLocalPlayer() { }
