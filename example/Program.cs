@@ -39,14 +39,13 @@ public static class Program
         string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return "";
         string output = "";
-        string rest = words.Length > 2 ? string.Join(" ", words.Skip(2)) : "";
         switch (words[0])
         {
             case "click" when words.Length > 1:
                 output = Click(string.Join(" ", words.Skip(1)));
                 break;
             case "type" when words.Length > 1:
-                output = Type(words[1], rest);
+                output = Type(words[1], string.Join(" ", words.Skip(2)));
                 break;
             case "wait" when words.Length > 1 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):
                 for (float t = 0; t < seconds - 0.001f; t += FrameTime) StandIn.RunFrame(FrameTime);
@@ -118,7 +117,7 @@ public static class Program
         return texts + InView();
     }
 
-    // The top card of each place that the enabled camera shows, nearest first.
+    // The top card of each place that the enabled camera shows, top row first.
     static string InView()
     {
         UnityEngine.Camera camera = UnityEngine.Camera.allCameras.FirstOrDefault();

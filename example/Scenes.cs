@@ -87,8 +87,9 @@ public static class Scenes
         UIStartMenu menu = canvas.gameObject.AddComponent<UIStartMenu>();
         Label("Title", canvas, "The Lady");
         Set(menu, "nameInput", Field("NameInput", canvas));
-        Set(menu, "joinMatchInput", Field("AddressInput", canvas));
-        ((InputField)Get(menu, "joinMatchInput")).onEndEdit.AddListener(menu.SetIP);
+        InputField address = Field("AddressInput", canvas);
+        address.onEndEdit.AddListener(menu.SetIP);
+        Set(menu, "joinMatchInput", address);
         Set(menu, "hostButton", Btn("Host", canvas, "Host", menu.Host));
         Set(menu, "joinButton", Btn("Join", canvas, "Join", menu.Join));
         GameObject alert = Obj("NameAlert", canvas);
@@ -370,10 +371,6 @@ public static class Scenes
     }
 
     // The editor's inspector: serialized fields are set by name.
-    static FieldInfo FieldOf(object target, string field) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-
-    static void Set(object target, string field, object value) => FieldOf(target, field).SetValue(target, value);
-
-    static object Get(object target, string field) => FieldOf(target, field).GetValue(target);
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 }
