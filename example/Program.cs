@@ -174,6 +174,8 @@ public static class Program
             values[i] = Argument(parameters[i].ParameterType, arg);
             if (values[i] == null) return "not a " + parameters[i].ParameterType.Name + ": " + arg + "\n";
         }
+        ViewManager view = OwnWindowAnswers.Contains(methodName) ? UnityEngine.Object.FindObjectOfType<ViewManager>() : null;
+        if (view) CloseOwnWindow(view);
         try
         {
             method.Invoke(player, values);
@@ -182,7 +184,20 @@ public static class Program
         {
             Debug.LogException(e.InnerException);
         }
+        if (view && (methodName == "CmdGiveDrinks" || methodName == "CmdChooseLady")) view.ResetTimer();
         return "";
+    }
+
+    // Answers to a window that only the player in turn has: one screen shows it here, whoever it is for.
+    static readonly string[] OwnWindowAnswers = { "CmdGiveDrinks", "CmdChooseLady", "CmdChooseCategory", "CmdGiveAnswer", "CmdAddRule", "CmdMakePyramidChoice", "CmdStartCountdown" };
+
+    // What the player's own screen does as it sends the answer: the window closes and its timer stops.
+    static void CloseOwnWindow(ViewManager view)
+    {
+        view.HideWindow();
+        view.ResetTimer();
+        GameObject.Find("PyramidControls")?.SetActive(false);
+        GameObject.Find("WaterfallStart")?.SetActive(false);
     }
 
     static object Argument(Type type, string arg)

@@ -73,12 +73,14 @@ public class MinigameTests : Session
         foreach (string[] losing in rounds)
         {
             Find<TheLadyScript>().playerTurn = 0;
-            Draw(new[] { "H6", "D6", "S6" }[round++]);
+            Assert.Contains("Alice, pick a category!", Run("click " + new[] { "H6", "D6", "S6" }[round++], "wait 1", "show", "wait 4"));
             Run("type InputField Fruits", "click Submit", "type InputField Apple", "click Submit");
             Run(losing);
             Assert.Contains("Bob lost in the categories", Run("click Event log", "show", "click Close event log"));
             Assert.Equal(3 * round, Stats("Bob").totalDrinks);
+            Run("wait 25");
         }
+        Assert.Equal(0, Stats("Alice").totalDrinks);
     }
 
     [Fact]

@@ -150,7 +150,7 @@ namespace UnityEngine
     // Kept in a small file, so that what is set is there at the next start.
     public static class PlayerPrefs
     {
-        public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TheLady", "PlayerPrefs.txt");
+        public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "TheLady", "PlayerPrefs.txt");
 
         static Dictionary<string, string> Load() => File.Exists(path)
             ? File.ReadAllLines(path).Select(l => l.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1])
