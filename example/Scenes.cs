@@ -218,7 +218,8 @@ public static class Scenes
         Set(view, "selectPlayerTimer", Label("SelectPlayerTimer", selectPlayer.transform, "20").gameObject);
         view.playerSelectWindow = selectPlayer;
         GameObject textInput = Window("TextInputWindow", eventCanvas.transform, "");
-        Field("InputField", textInput.transform).gameObject.AddComponent<InputHelper>().field = textInput.GetComponentInChildren<InputField>();
+        InputField inputField = Field("InputField", textInput.transform);
+        inputField.gameObject.AddComponent<InputHelper>().field = inputField;
         Btn("Submit", textInput.transform, "Submit", null);
         Set(view, "textAnswerTimer", Label("TextAnswerTimer", textInput.transform, "20").gameObject);
         Set(view, "textInputWindow", textInput);

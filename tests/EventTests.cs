@@ -26,7 +26,9 @@ public class EventTests : Session
         Assert.Equal(3, Stats("Alice").drinksGiven);
         Assert.Equal(3, Stats("Carol").drinksReceived);
         Assert.Equal(Stats("Carol").playerId, Stats("Alice").target);
-        Assert.Contains("Give 5 drinks to a player", Draw("D5"));
+        string giveFive = Draw("D5");
+        Assert.Contains("Give 5 drinks to a player", giveFive);
+        Assert.Single(giveFive.Split('\n'), line => line == "Random");
         Assert.Contains("Bob gave you 5 drinks.", Run("wait 20", "show"));
         Assert.Equal(5, Stats("Bob").drinksGiven);
     }
@@ -43,6 +45,7 @@ public class EventTests : Session
         Run("click Carol", "as Bob CmdGiveVotes Carol", "as Carol CmdGiveVotes Alice");
         Assert.Contains("Carol was voted to drink 3", Run("click Event log", "show"));
         Assert.Equal(Stats("Bob").playerId, Stats("Carol").mostVotesFrom);
+        Assert.Equal(4, Stats("Carol").votesReceived);
     }
 
     [Fact]
@@ -72,6 +75,8 @@ public class EventTests : Session
         Assert.DoesNotContain("Carol broke the rule", Run("wait 4", "show"));
         Assert.Equal(2, Stats("Carol").rulesBroken);
         Assert.Equal(2, Stats("Alice").timesSnitched);
+        Run("click Close", "click H2", "click Snitch", "click Carol", "click Rule 1", "type RulesBrokenInput 1", "click Snitch!");
+        Assert.Contains("Bob had to drink 3", Run("wait 5", "click Event log", "show"));
     }
 
     [Fact]

@@ -53,7 +53,8 @@ public class MinigameTests : Session
 
         Draw("D6");
         Run("type InputField Fruits", "click Submit", "type InputField Apple", "click Submit", "as Bob CmdGiveAnswer Pear");
-        Run("as Alice CmdBustPlayer", "click Agree", "as Bob CmdBustAgree false", "as Carol CmdBustAgree true");
+        Assert.Single(Run("as Alice CmdBustPlayer", "show").Split('\n'), line => line == "Apple");
+        Run("click Agree", "as Bob CmdBustAgree false", "as Carol CmdBustAgree true");
         Assert.Contains("Bob lost in the categories", Run("click Event log", "show", "click Close event log"));
         Assert.Equal(3, Stats("Carol").totalDrinks);
         Assert.Equal(3, Stats("Bob").totalDrinks);

@@ -22,6 +22,15 @@ public class DragNDrop : NetworkBehaviour
     [Command(requiresAuthority = false)]
     void CmdDrawCard()
     {
+        if (!eventHandler)
+        {
+            eventHandler = FindObjectOfType<EventHandler>();
+        }
+        if (!GetComponent<Selectable>().inDeckPile || eventHandler.eventInProgress)
+        {
+            return;
+        }
+        GetComponent<Selectable>().inDeckPile = false;
         RpcDrawCard();
         eventHandler.EventStarted(netId);
     }

@@ -61,7 +61,8 @@ public class Announcements : NetworkBehaviour
     [TargetRpc]
     public void TargetedAnnouncementWithTimer(NetworkConnection target, string text)
     {
-        TargetAnnouncement(target, text, false);
+        viewManager.cardDisplay.SetActive(false);
+        viewManager.ShowAnnouncement("popup", text);
         StartCoroutine(EndAnnouncementLater());
     }
 

@@ -864,6 +864,7 @@ public class EventHandler : NetworkBehaviour
             statistics = FindObjectOfType<Statistics>();
         }
         statistics.UpdateInteractions(playerId, targetId, "giveVotes", 1);
+        statistics.UpdateStats(targetId, "votesReceived", 1);
         EventPlayerInfo currentPlayer = new EventPlayerInfo();
         for (int i = 0; i < eventPlayerData.Count; i++)
         {
@@ -1376,6 +1377,8 @@ public class EventHandler : NetworkBehaviour
         statistics.UpdateStats(targetId, "rulesBroken", amount);
         statistics.UpdateStats(playerId, "timesSnitched", amount);
         string targetName = "";
+        List<EventPlayerInfo> eventLosingPlayers = losingPlayers;
+        losingPlayers = new List<EventPlayerInfo>();
         foreach (EventPlayerInfo eventPlayerInfo in eventPlayerData)
         {
             if (eventPlayerInfo.playerId == targetId)
@@ -1385,7 +1388,7 @@ public class EventHandler : NetworkBehaviour
             }
         }
         AssignLadyDrinks(true, ruleBreakDrinks, false);
-        losingPlayers.Clear();
+        losingPlayers = eventLosingPlayers;
         NetworkConnection targetConn = null;
         foreach (GameObject go in players)
         {

@@ -26,6 +26,7 @@ public class ViewManager : MonoBehaviour
     private KingRuleManager kingRules;
     private EventHandler eventHandler;
     public List<PlayerData> localPlayerList = new List<PlayerData>();
+    private List<GameObject> playerButtonList = new List<GameObject>();
 
     // pyramid stuff
     private Pyramid pyramid;
@@ -302,9 +303,15 @@ public class ViewManager : MonoBehaviour
             lobby = FindObjectOfType<UILobby>();
         }
         localPlayerList = lobby.getPlayerList();
+        foreach (GameObject oldButton in playerButtonList)
+        {
+            Destroy(oldButton);
+        }
+        playerButtonList.Clear();
         for (int i = 0; i < localPlayerList.Count; i++)
         {
             GameObject button = Instantiate(buttonPrefab);
+            playerButtonList.Add(button);
             button.transform.SetParent(playerSelectWindow.transform);
             uint targetId = localPlayerList[i].playerId;
             if (eventType == "GiveDrinks")
@@ -365,6 +372,7 @@ public class ViewManager : MonoBehaviour
         }
 
         GameObject randomButton = Instantiate(buttonPrefab);
+        playerButtonList.Add(randomButton);
         randomButton.transform.SetParent(playerSelectWindow.transform);
         randomButton.transform.localPosition = randomButtonPos;
         randomButton.GetComponent<Button>().onClick.AddListener(() => ChooseRandomPlayer(localPlayerList, eventType));
@@ -455,6 +463,11 @@ public class ViewManager : MonoBehaviour
         BustButton.SetActive(false);
         announcementPopUp.SetActive(false);
         eventResultsScreen.transform.GetChild(0).gameObject.GetComponent<Text>().text = lastPlayerName + " was busted for the answer: " + lastAnswer;
+        for (int i = 0; i < resultScrollView.transform.childCount; i++)
+        {
+            Destroy(resultScrollView.transform.GetChild(i).gameObject);
+        }
+        categoryListHeight = -30.0f;
         if (answerList.Count > 0)
         {
             foreach (string answer in answerList)

@@ -122,6 +122,9 @@ public class HorseRace : NetworkBehaviour
         }
         cardsInDeck.Clear();
 
+        //Reset the server's positions and checkpoints
+        spadePosition = heartPosition = diamondPosition = clubPosition = 0;
+        checkpoint1Claimed = checkpoint2Claimed = checkpoint3Claimed = checkpoint4Claimed = checkpoint5Claimed = false;
         RpcResetCheckPointsAndAces();
 
         //Generate the cards for race

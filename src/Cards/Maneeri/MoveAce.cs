@@ -30,6 +30,8 @@ public class MoveAce : MonoBehaviour
             raceStep++;
 
             Debug.Log(gameObject.name + " step after increment: " + raceStep.ToString());
+            _nextPosition = new Vector3(steps[raceStep], _nextPosition.y, _nextPosition.z);
+            _isMovingBackwards = false;
             _isMovingForwards = true;
 
             Debug.Log(gameObject.name + " step after starting update loop: " + raceStep.ToString());
@@ -44,6 +46,8 @@ public class MoveAce : MonoBehaviour
         {
             raceStep--;
             
+            _prevPosition = new Vector3(steps[raceStep], _prevPosition.y, _prevPosition.z);
+            _isMovingForwards = false;
 
 
             _isMovingBackwards = true;

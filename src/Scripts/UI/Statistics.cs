@@ -80,6 +80,9 @@ public class Statistics : MonoBehaviour
                     case "timesSnitched":
                         stats.timesSnitched += valueAdded;
                         break;
+                    case "votesReceived":
+                        stats.votesReceived += valueAdded;
+                        break;
                 }
                 playerStatList[i] = stats;
             }

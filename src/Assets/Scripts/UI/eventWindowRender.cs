@@ -3,10 +3,10 @@ using UnityEngine.UI;
 public class eventWindowRender : MonoBehaviour
 {
     string header;
-    string HeaderText;
+    Text HeaderText;
     void Start()
     {
-        HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>().text;
+        HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>();
     }
 
     public void updateText(string eventType, int amount)
@@ -15,6 +15,6 @@ public class eventWindowRender : MonoBehaviour
         {
             header = "Give " + amount + " drinks to a player.";
         }
-        HeaderText = header;
+        HeaderText.text = header;
     }
 }

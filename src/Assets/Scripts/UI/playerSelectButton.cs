@@ -7,7 +7,10 @@ public class playerSelectButton : MonoBehaviour
     public int PlayerId;
     void Start()
     {
-        setPlayer(1, "Sample Player");
+        if (string.IsNullOrEmpty(PlayerName))
+        {
+            setPlayer(1, "Sample Player");
+        }
     }
 
     // Update is called once per frame
@@ -18,6 +21,8 @@ public class playerSelectButton : MonoBehaviour
 
     public void setPlayer(int id, string name)
     {
+        PlayerId = id;
+        PlayerName = name;
         gameObject.GetComponentInChildren<Text>().text = name;
     }
 }

@@ -479,6 +479,7 @@ public class Pyramid : NetworkBehaviour
                 {
                     eventHandler.EventEnded("Pyramid", pyramidDrinks, "");
                     RpcEndEvent();
+                    return;
                 }
 
                 //Refill the same card; set the level to 1
@@ -498,6 +499,7 @@ public class Pyramid : NetworkBehaviour
                 {
                     eventHandler.EventEnded("Pyramid", pyramidDrinks, "");
                     RpcEndEvent();
+                    return;
                 }
 
                 //Refill the same card; set the level to 1
