@@ -13,7 +13,6 @@ public class Selectable : NetworkBehaviour
 
     [SyncVar]
     public string cardName;
-    public string NetworkcardName { get => cardName; set => cardName = value; }
 
     [SyncVar]
     public string valueString;

@@ -238,7 +238,7 @@ public class HorseRace : NetworkBehaviour
             y += 0.03f;
 
             //Set card identity
-            rc.GetComponent<Selectable>().NetworkcardName = card;
+            rc.GetComponent<Selectable>().cardName = card;
             rc.GetComponent<Selectable>().inDeckPile = true;
             NetworkServer.Spawn(rc);
 

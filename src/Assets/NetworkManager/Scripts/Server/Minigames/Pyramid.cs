@@ -154,7 +154,7 @@ public class Pyramid : NetworkBehaviour
 
             cardTableHeight += 0.03F;
 
-            c.GetComponent<Selectable>().NetworkcardName = card;
+            c.GetComponent<Selectable>().cardName = card;
 
             c.GetComponent<Selectable>().inDeckPile = true;
 
