@@ -23,7 +23,7 @@ public class Selectable : NetworkBehaviour
         {
             suit = cardName[0].ToString();
 
-            valueString = cardName.ToString().Remove(0, 1);
+            valueString = cardName.Remove(0, 1);
         }
     }
 

@@ -18,8 +18,8 @@ public class SnitchingButton : MonoBehaviour
 
         if (!snitchWindowReady)
         {
-            var playerList_ = FindObjectOfType<UILobby>().getPlayerList();
-            FindObjectOfType<ViewManager>().SetupSnitchingWindow(playerList_);
+            var playerList = FindObjectOfType<UILobby>().getPlayerList();
+            FindObjectOfType<ViewManager>().SetupSnitchingWindow(playerList);
             snitchWindowReady = true;
         }
         _snitchingWindow.SetActive(true);

@@ -75,9 +75,7 @@ public class UserInput : NetworkBehaviour
 
     private GameObject findGOByNetId(uint objectId)
     {
-        GameObject netObject = NetworkClient.spawned[objectId].gameObject;
-        GameObject go = NetworkClient.spawned[objectId].gameObject;
-        return netObject;
+        return NetworkClient.spawned[objectId].gameObject;
     }
 
     void Update()

@@ -11,7 +11,7 @@ public class LobbyPlayerCard : MonoBehaviour
 
     public void UpdatePlayerCard(PlayerData playerData)
     {
-        playerNameText.GetComponent<Text>().text = playerData.playerName.ToString();
+        playerNameText.GetComponent<Text>().text = playerData.playerName;
 
         if (playerData.isReady == true)
         {

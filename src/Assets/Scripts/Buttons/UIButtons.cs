@@ -34,7 +34,7 @@ public class UIButtons : MonoBehaviour {
 
     public void ResetScene()
     {
-        updateSprite[] loadedSprites = FindObjectsOfType<updateSprite>() as updateSprite[];
+        updateSprite[] loadedSprites = FindObjectsOfType<updateSprite>();
         foreach (updateSprite sprite in loadedSprites)
         {
             Destroy(sprite.gameObject);
